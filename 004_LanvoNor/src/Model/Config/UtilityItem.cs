@@ -1,0 +1,9 @@
+namespace LanvoNor.Model.Config
+{
+    /// <summary>
+    /// Утилита клиентского продукта
+    /// </summary>
+    internal class UtilityItem : ConfigItem
+    {        
+    }
+}

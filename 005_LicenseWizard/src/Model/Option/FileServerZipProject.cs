@@ -1,0 +1,20 @@
+namespace LicenseWizard.Model.Option
+{
+    using System.IO;
+    using LicenseWizard.Properties;
+
+    internal class FileServerZipProject : FileBase
+    {
+        /// <summary>
+        /// Default file name is the project name with the zip extension, placed in the server
+        /// folder beside the server project.
+        /// </summary>
+        public FileServerZipProject(string projectFileRoute)
+            :this(projectFileRoute, string.Format("{0}{1}", Path.GetFileNameWithoutExtension(projectFileRoute), Resources.IDS_MODEL_EXTENSION_ZIP))
+        { }
+
+        public FileServerZipProject(string projectFileRoute, string fileName)
+            :base(string.Format("{0}{1}{2}{1}{3}", Path.GetDirectoryName(projectFileRoute), Path.DirectorySeparatorChar, Resources.IDS_MODEL_PATH_SERVER, fileName))
+        { }        
+    }
+}

@@ -1,0 +1,10 @@
+namespace LicenseWizard.Model.Option
+{
+    /// <summary>
+    /// Has no members yet.
+    /// </summary>
+    internal class ServiceRoutes
+    {
+        public ServiceRoutes() { }
+    }
+}
