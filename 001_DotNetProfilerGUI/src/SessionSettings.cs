@@ -8,7 +8,7 @@ namespace DotNetProfilerGUI
 	/// <summary>
 	/// Singleton holds information about different sessions (write state, current action, assemly list, recomended counters)
 	/// </summary>
-	internal class SessionSettings : Singleton<SessionSettings>
+	internal sealed partial class SessionSettings : Singleton<SessionSettings>
 	{
 		#region Main Interface
 

@@ -20,7 +20,7 @@ namespace DotNetProfilerGUI.Parser {
             if (index < commandLine.Length - MIN_FILE_LENGTH) {
                 retStr = commandLine.Substring(index);
             } else {
-                throw new Exception(string.Format(Resources.IDS_ER_PARSER_WRONG_LINE,commandLine));
+                throw new Exception(string.Format(Resources.IDS_ER_PARSER_WRONG_LINE,commandLine,commandLine.Substring(Math.Min(index, commandLine.Length))));
             }
 
             return retStr;
