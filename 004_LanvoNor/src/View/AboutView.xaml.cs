@@ -15,10 +15,11 @@ namespace LanvoNor.View
       InitializeComponent();
       var vm = new AboutViewModel();
 
-      DataContext = vm;
-
       // Change open tab index accorging to the specified parameters
+      // (before DataContext: SelectedTab raises no change, so the binding reads it only once)
       vm.SelectedTab = openAboutTab ? 1 : 0;
+
+      DataContext = vm;
     }
 
     private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)

@@ -206,13 +206,22 @@ namespace LanvoNor.Model.Config
                 {
                     // Only this exception type is shown to the user; all other failures are silent
                     // and leave Sections empty.
-                    MessageBox.Show(string.Format("Cannot find config file {0}",fileNotFound.FileName),
-                        "Cannot load Integrator configuration");
+                    ShowConfigNotFound(fileNotFound.FileName);
                 }
                 catch (Exception)
                 {
                 }
             }
+        }
+
+        /// <summary>
+        /// Kept apart from ParseConfigFile so that parsing needs no WPF assembly until a message is
+        /// shown (WPF does not load under Mono, where the tests run).
+        /// </summary>
+        static void ShowConfigNotFound(string fileName)
+        {
+            MessageBox.Show(string.Format("Cannot find config file {0}",fileName),
+                "Cannot load Integrator configuration");
         }
 
         /// <summary>

@@ -81,6 +81,32 @@ namespace LanvoNor.View.Controls
         }
         #endregion
 
+        #region SelectedIndex: int - index of the selected item in ItemsSource
+        public int SelectedIndex
+        {
+            get { return (int)GetValue(SelectedIndexProperty); }
+            set { SetValue(SelectedIndexProperty, value); }
+        }
+
+        public static readonly DependencyProperty SelectedIndexProperty =
+            DependencyProperty.Register("SelectedIndex",
+                                        typeof(int),
+                                        typeof(TorlavikTabControl),
+                                        new FrameworkPropertyMetadata(-1, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, new PropertyChangedCallback(OnSelectedIndexPropertyChanged)));
+
+        /// <summary>
+        /// Shows the item at the new index; an index outside the items shows nothing.
+        /// </summary>
+        private static void OnSelectedIndexPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TorlavikTabControl ctl = d as TorlavikTabControl;
+            TorlavikTabControlDataContext dataContext = ctl == null ? null : ctl.grdTabControl.DataContext as TorlavikTabControlDataContext;
+            if (dataContext == null) return;
+
+            dataContext.SelectedItem = dataContext.Items.ElementAtOrDefault((int)e.NewValue);
+        }
+        #endregion
+
         #region Items: UIElementCollection - placeholder for UI child items
         /// <summary>
         /// Called when Items property changed.
@@ -255,6 +281,7 @@ namespace LanvoNor.View.Controls
                 // When the selection is cleared AddedItems is empty, so SelectedItem becomes null
                 // and the content area goes blank.
                 dataContext.SelectedItem = e.AddedItems != null && e.AddedItems.Count > 0 ? e.AddedItems[0] : null;
+                tabControl.SetCurrentValue(SelectedIndexProperty, tabControl.itemsHeadersPanel.SelectedIndex);
 
                 _selectionChanging = false;
             }
