@@ -546,7 +546,7 @@ namespace DotNetProfilerGUI
         private void ProfiledAppTerminationHandler(Object sender, ProfiledAppTerminationEventArgs e) {
             // On a normal exit there is nothing new to show; any other cause ends the session and
             // rebuilds the tree on the UI thread.
-            if ( ETerminationCause.NormalTermination == e.TerminationCause ) {
+            if ( ETerminationCause.USER_CAUSE == e.TerminationCause ) {
                 // Программа корректно завершена пользователем, обновлять профиро-
                 // вочные данные не нужно.
                 return;
