@@ -92,9 +92,12 @@ namespace ClrProfilerManager.Data
 
         internal ProjectData():base(ESnapShotUnitType.PROJECT_DATA)
         {}
-        [DllImport("kernel32.dll")]
-        private static extern void GetSystemInfo([MarshalAs(UnmanagedType.Struct)] 
-            ref SYSTEM_INFO lpSystemInfo);
+        // kernel32 GetSystemInfo, served here by the stand-in in stubs/ProfilerKernel.
+        private static void GetSystemInfo(ref SYSTEM_INFO lpSystemInfo)
+        {
+            lpSystemInfo.dwNumberOfProcessors = (uint)Environment.ProcessorCount;
+            lpSystemInfo.dwProcessorType = ProfilerKernelStub.Kernel32System.ProcessorType;
+        }
 
         internal static ProjectData Create(StartUpProfilerData startUpData, int assemblyCount)
         {
@@ -290,7 +293,7 @@ namespace ClrProfilerManager.Data
         {
             SModuleData data = new SModuleData();
             data._moduleIndex = moduleIndex;
-            data._moduleName = moduleData.Name;
+            data._moduleName = moduleData.FilePath;
             data._sTypeDataCount = moduleData.GetProfiledTypeCount();
             data._sMethodDataCount = moduleData.GetProfiledMethodCount();
                 

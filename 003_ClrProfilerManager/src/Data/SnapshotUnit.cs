@@ -10,7 +10,7 @@ namespace ClrProfilerManager.Data
     /// <summary>
     /// Base for a unit in a snapshot stream; each unit starts with its type as an int.
     /// </summary>
-    abstract internal class SnapshotUnit
+    abstract internal partial class SnapshotUnit
     {
         #region Class members
 

@@ -23,7 +23,7 @@ namespace ClrProfilerManager.Kernel
 			}
 			try
 			{
-				AssemblyFactory.GetAssembly(filePath);
+				AssemblyDefinition.ReadAssembly(filePath).Dispose();
 			}
 			catch (Exception)
 			{

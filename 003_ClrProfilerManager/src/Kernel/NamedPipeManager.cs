@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.IO.Pipes;
 using System.Threading;
+using ProfilerKernelStub;
 
 namespace ClrProfilerManager.Kernel
 {
@@ -24,33 +25,47 @@ namespace ClrProfilerManager.Kernel
 		EventWaitHandle _kernelExEvent = null;
 
 		#region NativeMethods
-		[DllImport("kernel32.dll")]
-		internal static extern IntPtr CreateNamedPipe(String lpName, UInt32 dwOpenMode,
+		// The kernel32 pipe calls, served here by the stand-in in stubs/ProfilerKernel.
+		internal static IntPtr CreateNamedPipe(String lpName, UInt32 dwOpenMode,
 										UInt32 dwPipeMode, UInt32 nMaxInstances,
 										UInt32 nOutBufferSize, UInt32 nInBufferSize,
-										UInt32 nDefaultTimeOut, IntPtr lpSecurityAttributes);
+										UInt32 nDefaultTimeOut, IntPtr lpSecurityAttributes)
+		{
+			return Kernel32Pipes.CreateNamedPipe(lpName, dwOpenMode, dwPipeMode, nMaxInstances,
+				nOutBufferSize, nInBufferSize, nDefaultTimeOut, lpSecurityAttributes);
+		}
 
-		[DllImport("kernel32.dll")]
-		internal static extern bool CloseHandle(IntPtr hFile);
+		internal static bool CloseHandle(IntPtr hFile)
+		{
+			return Kernel32Pipes.CloseHandle(hFile);
+		}
 
-		[DllImport("kernel32.dll")]
-		internal static extern bool ReadFile(IntPtr hFile, Byte[] lpBuffer,
+		internal static bool ReadFile(IntPtr hFile, Byte[] lpBuffer,
 							   UInt32 nNumberOfBytesToRead,
 							   out UInt32 lpNumberOfBytesRead,
-							   IntPtr lpOverlapped);
+							   IntPtr lpOverlapped)
+		{
+			return Kernel32Pipes.ReadFile(hFile, lpBuffer, nNumberOfBytesToRead, out lpNumberOfBytesRead, lpOverlapped);
+		}
 
-		[DllImport("kernel32.dll")]
-		internal static extern bool WriteFile(IntPtr hFile, Byte[] lpBuffer,
+		internal static bool WriteFile(IntPtr hFile, Byte[] lpBuffer,
 							   UInt32 nNumberOfBytesToWrite,
 							   out UInt32 lpNumberOfBytesWritten,
-							   IntPtr lpOverlapped);
+							   IntPtr lpOverlapped)
+		{
+			return Kernel32Pipes.WriteFile(hFile, lpBuffer, nNumberOfBytesToWrite, out lpNumberOfBytesWritten, lpOverlapped);
+		}
 
-		[DllImport("kernel32.dll")]
-		internal static extern bool ConnectNamedPipe(IntPtr hNamedPipe,
-													IntPtr lpOverlapped);
+		internal static bool ConnectNamedPipe(IntPtr hNamedPipe,
+													IntPtr lpOverlapped)
+		{
+			return Kernel32Pipes.ConnectNamedPipe(hNamedPipe, lpOverlapped);
+		}
 
-		[DllImport("kernel32.dll")]
-		internal static extern bool DisconnectNamedPipe(IntPtr hNamedPipe);
+		internal static bool DisconnectNamedPipe(IntPtr hNamedPipe)
+		{
+			return Kernel32Pipes.DisconnectNamedPipe(hNamedPipe);
+		}
 
         #endregion
 

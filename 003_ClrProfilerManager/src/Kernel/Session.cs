@@ -10,8 +10,8 @@ using ClrProfilerManager.Properties;
 using ClrProfilerManager.StatProcessing;
 using ProjectModel.BL;
 using ProjectModel.TypeSystem;
-using Mono.Cecil.Binary;
 using Mono.Cecil;
+using ProfilerKernelStub;
 
 
 namespace ClrProfilerManager.Kernel
@@ -1131,18 +1131,18 @@ namespace ClrProfilerManager.Kernel
             {
                 if (_isInitialized == false)
                 {
-                    AssemblyDefinition obj = AssemblyFactory.GetAssembly(exeFilePath);
-                    Image image = obj.MainModule.Image;
+                    AssemblyDefinition obj = AssemblyDefinition.ReadAssembly(exeFilePath);
+                    ModuleDefinition image = obj.MainModule;
 
                     // The platform is decided in this order. A 32-bit-required flag in the CLI
                     // header means 32-bit. Otherwise a PE32+ image means 64-bit. An AnyCPU image
                     // runs with the host's bitness, so on a 64-bit host both registrations are
                     // checked.
-                    if ((image.CLIHeader.Flags & RuntimeImage.F32BitsRequired) != 0)
+                    if ((image.Attributes & ModuleAttributes.Required32Bit) != 0)
                     {
                         CallRegistrator32();
                     }
-                    else if (image.PEOptionalHeader.StandardFields.IsPE64)
+                    else if (image.Architecture == TargetArchitecture.AMD64 || image.Architecture == TargetArchitecture.IA64)
                     {
                         CallRegistrator64();
                     }
@@ -1232,22 +1232,27 @@ namespace ClrProfilerManager.Kernel
         {
         }
 
-        [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        public static extern int RegOpenKeyExW(
+        // The advapi32 registry lookups, served here by the stand-in in stubs/ProfilerKernel.
+        public static int RegOpenKeyExW(
             UIntPtr hKey,
             String subKey,
             UInt32 options,
             Int32 sam,
             out UIntPtr phkResult
-            );
+            )
+        {
+            return ComRegistry.RegOpenKeyExW(hKey, subKey, options, sam, out phkResult);
+        }
 
-        [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        public static extern int RegQueryValueW(
+        public static int RegQueryValueW(
             UIntPtr hKey,
             String subKey,
             StringBuilder Value,
             out UInt32 Length
-            );
+            )
+        {
+            return ComRegistry.RegQueryValueW(hKey, subKey, Value, out Length);
+        }
 
 
 
@@ -1402,7 +1407,7 @@ namespace ClrProfilerManager.Kernel
                     catch (IOException)
                     {
                         //Try opening event
-                        _threadPauseWaitEvent = EventWaitHandle.OpenExisting(_pauseWaitEventName,
+                        _threadPauseWaitEvent = NamedEvents.OpenExisting(_pauseWaitEventName,
                                                     EventWaitHandleRights.Synchronize | EventWaitHandleRights.Modify);
                         _threadPauseWaitEvent.Set();
                     }
@@ -1435,7 +1440,7 @@ namespace ClrProfilerManager.Kernel
                     catch (IOException)
                     {
                         //Try opening event
-                        _threadSnapshotEvent = EventWaitHandle.OpenExisting(_snapshotAppEventName,
+                        _threadSnapshotEvent = NamedEvents.OpenExisting(_snapshotAppEventName,
                                            EventWaitHandleRights.Synchronize | EventWaitHandleRights.Modify);
                         _threadSnapshotEvent.Set();
                     }
@@ -1448,7 +1453,7 @@ namespace ClrProfilerManager.Kernel
                     catch (IOException)
                     {
                         //Try opening event
-                        _threadProfEvent = EventWaitHandle.OpenExisting(_startAppEventName, 
+                        _threadProfEvent = NamedEvents.OpenExisting(_startAppEventName, 
                                                 EventWaitHandleRights.Synchronize | EventWaitHandleRights.Modify);
                         _threadProfEvent.Set();
                     }
@@ -1532,13 +1537,13 @@ namespace ClrProfilerManager.Kernel
 
             //Initialize inner events
             //Local event that exports an global profiler event, notifies the session that application is connected
-            _threadProfEvent = EventWaitHandle.OpenExisting(_startAppEventName,
+            _threadProfEvent = NamedEvents.OpenExisting(_startAppEventName,
                                     EventWaitHandleRights.Synchronize | EventWaitHandleRights.Modify);
             //Local event that exports an global profiler event, notifies the session that status ss SAVING_END
-            _threadSnapshotEvent = EventWaitHandle.OpenExisting(_snapshotAppEventName,
+            _threadSnapshotEvent = NamedEvents.OpenExisting(_snapshotAppEventName,
                                     EventWaitHandleRights.Synchronize | EventWaitHandleRights.Modify);
             //Local event that exports an global profiler event, notifies the Pause() method that application is paused
-            _threadPauseWaitEvent = EventWaitHandle.OpenExisting(_pauseWaitEventName,
+            _threadPauseWaitEvent = NamedEvents.OpenExisting(_pauseWaitEventName,
                                     EventWaitHandleRights.Synchronize | EventWaitHandleRights.Modify);
 
             //Global event that exports in profiler kernel, need to understand, if kernel is available
