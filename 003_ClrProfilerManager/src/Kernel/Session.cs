@@ -8,6 +8,7 @@ using System.Text;
 using ClrProfilerManager.Data;
 using ClrProfilerManager.Properties;
 using ClrProfilerManager.StatProcessing;
+using ClrProfilerManager.Xml;
 using ProjectModel.BL;
 using ProjectModel.TypeSystem;
 using Mono.Cecil;
@@ -93,6 +94,9 @@ namespace ClrProfilerManager.Kernel
 
         //Contains the file path to profiler snapshot file, where the profiler kernel dll saves collected data
         private string _profilerSnapshotFilePath;
+
+        //Contains the file path to the result XML file, where the methods of the last selection are written
+        private string _profilerXmlFilePath;
 
         //It is used for multithreading synchronization(status property synchronization)
         private string _syncObject;
@@ -363,6 +367,7 @@ namespace ClrProfilerManager.Kernel
             //Getting general profiler structs
             _profilerStartUpFilePath = startUpSettings.ProfilerWorkDir + _profilerStartUpFileName;
             _profilerSnapshotFilePath = startUpSettings.ProfilerWorkDir + _profilerSnapshotFileName;
+            _profilerXmlFilePath = startUpSettings.ProfilerWorkDir + _xmlFileName;
 
             //Create profiler data
             _profilerData.CreateProjectData(startUpSettings);
@@ -564,6 +569,10 @@ namespace ClrProfilerManager.Kernel
 
             //select methods by the method call param
             int methodSelected = _methodSelector.SelectMethods(callCountParam, firstCallParam);
+
+            //Writes the selected methods to the result XML file
+            if (_profilerXmlFilePath != null)
+                new ResultXmlWriter(_profilerXmlFilePath, _profilerData, _methodSelector.InclusionMethodList).WriteXmlFile();
 
             // The percent is taken over protectable methods, not over profiled methods.
             iResult = GetPercent(methodSelected, allMethodNumber);
