@@ -96,7 +96,7 @@ namespace DotNetProfilerGUI.Parser {
                 throw new Exception(string.Format(Resources.IDS_ER_PARSER_RELATIVE_ROUTE,strRoute));
             }
 
-            return strRoute;
+            return Path.GetFullPath(strRoute);
         }
 
         private ParamParser _paramParser;
