@@ -3,14 +3,14 @@ using ProjectModel.BL;
 namespace ExclusionUtility
 {
     /// <summary>
-    /// Runs first in Main: creates the project model that ExclusionTreeManager then gets with
+    /// Runs first in Main: creates the one shared project that ExclusionTreeManager then gets with
     /// ApiFactory.GetInstance.
     /// </summary>
     static class AppInitializer
     {
         public static void Initialize()
         {
-            ApiFactory.CreateInstance();
+            ApiFactory.GetInstance();
         }
     }
 }

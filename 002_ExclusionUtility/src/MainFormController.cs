@@ -70,7 +70,7 @@ namespace ExclusionUtility
         public void ItemChecked(TreeNode node)
         {
             INode item = node.Tag as INode;
-            if (m_bFilling || item == null || m_settings.ModeType == EModeType.NotSelected)
+            if (m_bFilling || item == null)
                 return;
             EObjectStatus status = (m_settings.ModeType == EModeType.CodeObfuscator_Inclusion
                 || m_settings.ModeType == EModeType.Protector_Inclusion)

@@ -15,8 +15,8 @@ namespace ExclusionUtility
 
         /// <summary>
         /// Throws ParserExceptionInvalidParam for an unknown switch and
-        /// ParserExceptionParamMissing when /RESULTROUTE or the file to open is missing. The
-        /// last mode switch given wins.
+        /// ParserExceptionParamMissing when the mode, /RESULTROUTE or the file to open is
+        /// missing. The last mode switch given wins.
         /// </summary>
         public void Parse()
         {
@@ -53,6 +53,8 @@ namespace ExclusionUtility
                         break;
                 }
             }
+            if (settings.ModeType == EModeType.NotSelected)
+                throw new ParserExceptionParamMissing("/PRTIN | /PRTEX | /OBFEX | /CODE_OBF_EXC | /CODE_OBF_INC");
             if (string.IsNullOrEmpty(settings.ResultRoute))
                 throw new ParserExceptionParamMissing("/RESULTROUTE");
             if (settings.Files.Count == 0)
