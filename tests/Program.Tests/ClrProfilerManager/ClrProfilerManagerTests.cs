@@ -5,7 +5,9 @@ using System.Threading;
 using System.Xml.Linq;
 using ClrProfilerManager.Data;
 using ClrProfilerManager.Kernel;
+using ClrProfilerManager.StatProcessing;
 using Mono.Cecil;
+using ProjectModel.BL;
 using Xunit;
 
 namespace Program.Tests.ClrProfilerManagerTests
@@ -135,6 +137,7 @@ namespace Program.Tests.ClrProfilerManagerTests
             Assert.Equal(selected * 100 / s.GetProtectedMethodCount(), percent);
             Assert.Equal(max, s.GetCurrentCallCount());
             Assert.Throws<ProfilerException>(() => s.SelectMethods(max + 1, maxFirst));
+            Assert.Equal(5000.0, ConvertStat.ConvertTo(EConvertUnit.MILLISECOND, 5000, 1000));
         }
 
         [Fact]
@@ -159,9 +162,13 @@ namespace Program.Tests.ClrProfilerManagerTests
             Assert.True(p.Session.IsSaved);
             p.Manager.SaveInclusionXmlFile(1, path);
             Assert.Equal(1, p.Session.GetSelectedMethodCount());
+            string chosen = p.Assembly.AllMethods.Single(m => m.IsProfilerSelected).Name;
             Session reopened = p.Manager.OpenInclusionXmlFile(path);
             Assert.Equal(ESessionStatus.TERMINATED, reopened.GetStatus());
             Assert.Equal(p.Assembly.FullName, reopened.Assemblies.Single().FullName);
+            IContext marks = reopened.Project.RootElement.Context;
+            Assert.Equal(new[] { chosen }, reopened.Assemblies.Single().AllMethods
+                .Where(m => marks.Check(m.UnderlyingObject, EObjectStatus.EXCLUDED)).Select(m => m.Name));
         }
     }
 }
