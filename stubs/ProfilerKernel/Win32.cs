@@ -148,6 +148,7 @@ namespace ProfilerKernelStub
                 _handle = new IntPtr(Interlocked.Add(ref _nextHandle, 4));
             }
 
+            [Obsolete("Use the SafeWaitHandle property instead.")]
             public override IntPtr Handle
             {
                 get { return _handle; }
