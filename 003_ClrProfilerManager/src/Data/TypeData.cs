@@ -8,7 +8,7 @@ namespace ClrProfilerManager.Data {
 	/// Holds one type's metadata and its methods and nested types, and reports which methods can be
 	/// selected for protection.
 	/// </summary>
-	public class TypeData : ITypeData {
+	public class TypeData : ITypeData, Kernel.ISelectable {
 		private ModuleData _ownerModule;
 		private TypeData _ownerType;
 		private ETypeFlags _typeFlags;
