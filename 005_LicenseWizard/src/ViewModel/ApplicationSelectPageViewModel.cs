@@ -471,7 +471,7 @@ namespace LicenseWizard.ViewModel
 				// Create and open modes without dongles go back to the main page. Over-protect
 				// with an SP-capable first dongle that creates an SP dongle goes back to task
 				// selection.
-				if( ( ( EEnvironmentMode.eCreate == _licenseProject.CurrentEnvironmentMode)
+				if( ( ( EEnvironmentMode.eCreateProject == _licenseProject.CurrentEnvironmentMode)
 					||(EEnvironmentMode.eOpenProject == _licenseProject.CurrentEnvironmentMode) )
 					&& false == _licenseProject.Project.ProjectType.FirstDongleUsed
 					&& false == _licenseProject.Project.ProjectType.SecondDongleUsed )

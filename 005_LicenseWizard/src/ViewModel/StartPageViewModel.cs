@@ -122,7 +122,7 @@ namespace LicenseWizard.ViewModel
                         _licenseProject.ProjectTemplate = (ProjectType)selectedItem;
                         // The empty template starts a new project, and any other template starts a
                         // project based on that template.
-                        FlipPage(_licenseProject.ProjectTemplate.IsEmpty ? EFlipCause.eFlipNewProjectCreated : EFlipCause.eFlipProjectBasedOnTemplate);
+                        FlipPage(_licenseProject.ProjectTemplate.IsEmpty ? EFlipCause.eFlipEmptyProjectTemplateSelected : EFlipCause.eFlipProjectTemplateSelected);
                     }
                 }
             }
